@@ -66,13 +66,15 @@ namespace TaldeTo
         }
         /// <summary>
         /// Unlike Proxy, this setting is pushed into every service already created; services made
-        /// later are not given it here.
+        /// later are not given it here. A service's setter calls back into this one, which stops
+        /// once the value is already held.
         /// </summary>
         public bool UsePreconfigProxy
         {
             get { return _usePreconfigProxy; }
             set
             {
+                if (_usePreconfigProxy == value) return;
                 _usePreconfigProxy = value;
                 if (_Login != null) { _Login.UsePreconfigProxy = _usePreconfigProxy; }
                 if (_Transact != null) { _Transact.UsePreconfigProxy = _usePreconfigProxy; }
