@@ -14,6 +14,10 @@ namespace Example
             Console.WriteLine("User type: " + settings.usertype + ", default site " + settings.defaultsiteid);
             foreach (var site in root.Login.GetUserClientSite(user, password, 0, 0).sites)
                 Console.WriteLine("Site " + site.siteid + ": " + site.dba + ", " + site.city);
+
+            var sale = root.Transact.ProcessTransaction(new TaldeTo.Transact.ProcessTransactionRequest(user, password)
+                { clientid = 100, siteid = 101, transtype = "SALE", cardnumber = "4111111111111111", expmonth = "12", expyear = "30", amount = "10.00" });
+            Console.WriteLine("Sale " + sale.gateid + ": approved " + sale.approved + ", auth code " + sale.authcode);
         }
     }
 }

@@ -90,7 +90,9 @@ namespace TaldeTo
             {
                 timeout = 60;
             }
+            DateTime requestTime = DateTime.Now;
             HttpPostReply httpReply = Utility.HttpPost(url, postdata, timeout, Proxy, UsePreconfigProxy);
+            AddTransactionLog(TransactionLogType.Transaction, httpReply, requestTime);
             // The raw request and response bodies are copied only in debug mode, since the posted
             // data carries credentials and card details.
             if (debug)
@@ -123,7 +125,9 @@ namespace TaldeTo
             {
                 timeout = 60;
             }
+            DateTime requestTime = DateTime.Now;
             HttpPostReply httpReply = await Utility.HttpPostAsync(url, postdata, timeout, Proxy, UsePreconfigProxy);
+            AddTransactionLog(TransactionLogType.Transaction, httpReply, requestTime);
             if (debug)
             {
                 reply.senddata = httpReply.senddata;
@@ -216,7 +220,9 @@ namespace TaldeTo
             {
                 timeout = 60;
             }
+            DateTime requestTime = DateTime.Now;
             HttpPostReply httpReply = Utility.HttpPost(url, postdata, timeout, Proxy, UsePreconfigProxy);
+            AddTransactionLog(TransactionLogType.Completion, httpReply, requestTime);
             if (debug)
             {
                 reply.senddata = httpReply.senddata;
@@ -245,7 +251,9 @@ namespace TaldeTo
             {
                 timeout = 60;
             }
+            DateTime requestTime = DateTime.Now;
             HttpPostReply httpReply = await Utility.HttpPostAsync(url, postdata, timeout, Proxy, UsePreconfigProxy);
+            AddTransactionLog(TransactionLogType.Completion, httpReply, requestTime);
             if (debug)
             {
                 reply.senddata = httpReply.senddata;
@@ -801,11 +809,12 @@ namespace TaldeTo
                     + Utility.xml("emvmode", emvmode, true)
 
                     + Utility.xml("dllversion", dllversion, true)
+                    + Utility.xml("deferred_authorization", deferred_authorization, true)
                     + Utility.xml("company", company, true)
                     + Utility.xml("comment", comment, true)
 
                     + Utility.xml("industry_specifics", Utility.Dictionary2PipeDelimitedMatchedPairs(industry_specifics), true);
-                return (Utility.xml("ProcessTransactionRequest", xml, true));
+                return (Utility.xml("ProcessTransactionRequest", xml, false));
             }
             /// <summary>
             /// Clear runs first so that any element absent from the XML ends up at its default
@@ -920,6 +929,7 @@ namespace TaldeTo
                 emvmode = Utility.XMLExtract(xml, "emvmode");
 
                 dllversion = Utility.XMLExtract(xml, "dllversion");
+                deferred_authorization = Utility.XMLExtract(xml, "deferred_authorization");
                 company = Utility.XMLExtract(xml, "company");
                 comment = Utility.XMLExtract(xml, "comment");
 
@@ -1251,6 +1261,7 @@ namespace TaldeTo
                     + Utility.and(Utility.defaulted("siteid", Utility.UrlEncode(siteid.ToString()), "0"))
                     + Utility.and(Utility.defaulted("cardnumber", Utility.UrlEncode(cardnumber), ""))
                     + Utility.and(Utility.defaulted("trackdata", Utility.UrlEncode(trackdata), ""))
+                    + Utility.and(Utility.defaulted("gateid", (gateid == 0) ? "" : Utility.UrlEncode(gateid.ToString()), ""))
                     + Utility.and(Utility.defaulted("emvtags", Utility.UrlEncode(emvtags), ""))
                     + Utility.and(Utility.defaulted("encryption_type", Utility.UrlEncode(encryption_type), ""))
                     + Utility.and(Utility.defaulted("paymenttype", Utility.UrlEncode(paymenttype), ""))
@@ -1308,6 +1319,7 @@ namespace TaldeTo
                     + Utility.and(Utility.defaulted("siteid", Utility.UrlEncode(siteid.ToString()), "0"))
                     + Utility.and(Utility.defaulted("cardnumber", Utility.UrlEncode(cardnumber), ""))
                     + Utility.and(Utility.defaulted("trackdata", Utility.UrlEncode(trackdata), ""))
+                    + Utility.and(Utility.defaulted("gateid", (gateid == 0) ? "" : Utility.UrlEncode(gateid.ToString()), ""))
                     + Utility.and(Utility.defaulted("emvtags", Utility.UrlEncode(emvtags), ""))
                     + Utility.and(Utility.defaulted("encryption_type", Utility.UrlEncode(encryption_type), ""))
                     + Utility.and(Utility.defaulted("transtype", Utility.UrlEncode(transtype), "")));
@@ -1711,6 +1723,7 @@ namespace TaldeTo
                 conveniencefee = Utility.XMLExtract(xml, "conveniencefee");
                 conveniencefee_message = Utility.XMLExtract(xml, "conveniencefee_message");
                 conveniencefee_receiptlabel = Utility.XMLExtract(xml, "conveniencefee_receiptlabel");
+                ruleid = Utility.XMLExtract(xml, "ruleid");
             }
         }//GetConvenienceFeeReply
 
@@ -1872,6 +1885,16 @@ namespace TaldeTo
 		/// </summary>
 		public static List<TransactionLog> TransactionLogs { get { return _transactionLogs; } }
 		private static readonly List<TransactionLog> _transactionLogs = new List<TransactionLog>();
+
+		/// <summary>
+		/// Logs one transaction or completion post, with the posted and received bodies; writers
+		/// lock the list, since async calls can finish at the same time.
+		/// </summary>
+		private static void AddTransactionLog(TransactionLogType transactionType, HttpPostReply httpReply, DateTime requestTime)
+		{
+			lock (_transactionLogs)
+				_transactionLogs.Add(new TransactionLog(transactionType, httpReply.senddata, httpReply.recvdata, requestTime, DateTime.Now));
+		}
 
 		#endregion
 

@@ -37,6 +37,7 @@ namespace GatewayStandIn
         {
             data = XElement.Load(dataFile ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "gateway.xml"));
             AddLogin();
+            AddTransact();
         }
 
         /// <summary>Listens on http://127.0.0.1:port (a free port when port is 0) until Stop.</summary>

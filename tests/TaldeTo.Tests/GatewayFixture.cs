@@ -24,6 +24,16 @@ namespace TaldeTo.Tests
             return new TaldeTo { transURL = Gateway.Url, statsURL = Gateway.Url };
         }
 
+        /// <summary>A card request for the demo user on a site of client 100.</summary>
+        public static Transact.ProcessTransactionRequest Card(string transtype, string cardnumber, string amount, int siteid = 101)
+        {
+            return new Transact.ProcessTransactionRequest(User, Password)
+            {
+                clientid = 100, siteid = siteid, transtype = transtype, cardnumber = cardnumber, amount = amount,
+                expmonth = "12", expyear = "30", firstname = "Ada", lastname = "Lovelace", clerkname = "Sam"
+            };
+        }
+
         public void Dispose()
         {
             Gateway.Stop();
