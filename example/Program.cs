@@ -18,6 +18,9 @@ namespace Example
             var sale = root.Transact.ProcessTransaction(new TaldeTo.Transact.ProcessTransactionRequest(user, password)
                 { clientid = 100, siteid = 101, transtype = "SALE", cardnumber = "4111111111111111", expmonth = "12", expyear = "30", amount = "10.00" });
             Console.WriteLine("Sale " + sale.gateid + ": approved " + sale.approved + ", auth code " + sale.authcode);
+
+            var details = root.Reports.GetTransactionDetails(new TaldeTo.Reports.GetTransactionDetailsRequest(user, password, int.Parse(sale.gateid)));
+            Console.WriteLine("Looked up: " + details.transaction.transtype + " " + details.transaction.amount + " on " + details.transaction.cardnumber);
         }
     }
 }

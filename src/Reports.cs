@@ -570,6 +570,10 @@ namespace TaldeTo
                 entry.batchnumber = Utility.XMLExtract(t, "BatchNumber");
                 entry.recordcount = Utility.XMLExtract(t, "RecordCount");
                 entry.amount = Utility.XMLExtract(t, "Amount");
+                entry.salescount = Utility.XMLExtract(t, "SalesCount");
+                entry.salesamount = Utility.XMLExtract(t, "SalesAmount");
+                entry.refundcount = Utility.XMLExtract(t, "RefundCount");
+                entry.refundamount = Utility.XMLExtract(t, "RefundAmount");
                 entry.responsecode = Utility.XMLExtract(t, "ResponseCode");
                 entry.responsetext = Utility.XMLExtract(t, "ResponseText");
                 entry.errorcodes = Utility.XMLExtract(t, "ErrorCodes");
@@ -1357,18 +1361,18 @@ namespace TaldeTo
       /// Only the credentials, the dates, recordcountonly and maxrecords are form fields. Every
       /// other filter is packed into a single searchxml field. clerkname is sent under the name
       /// "server". clientid goes through optionalxml; the other filters use xml with true as their
-      /// last argument.
+      /// last argument. Every value is URL-encoded, searchxml as a whole.
       /// </summary>
       public string Serialize()
       {
         return Utility.parameters(
-          Utility.required("username", username) +
-          Utility.and(Utility.defaulted("password", password, "")) +
-          Utility.and(Utility.required("startdate", startdate)) +
-          Utility.and(Utility.required("enddate", enddate)) +
+          Utility.required("username", Utility.UrlEncode(username)) +
+          Utility.and(Utility.defaulted("password", Utility.UrlEncode(password), "")) +
+          Utility.and(Utility.required("startdate", Utility.UrlEncode(startdate))) +
+          Utility.and(Utility.required("enddate", Utility.UrlEncode(enddate))) +
           Utility.and(Utility.required("recordcountonly", recordcountonly ? "true" : "false")) +
           Utility.and(Utility.required("maxrecords", maxrecords.ToString())) +
-          Utility.and(Utility.required("searchxml",
+          Utility.and(Utility.required("searchxml", Utility.UrlEncode(
               "<search>" +
                 Utility.optionalxml("clientid", clientid.ToString()) +
                 Utility.xml("siteid", siteid.ToString(), true) +
@@ -1377,6 +1381,7 @@ namespace TaldeTo
                 Utility.xml("city", city, true) +
                 Utility.xml("state", state, true) +
                 Utility.xml("zip", zip, true) +
+                Utility.xml("email", email, true) +
                 Utility.xml("amount", amount, true) +
                 Utility.xml("clienttransref", clienttransref, true) +
                 Utility.xml("transtype", transtype, true) +
@@ -1393,7 +1398,7 @@ namespace TaldeTo
                 Utility.xml("company", company, true) +
                 Utility.xml("merchantdescriptor", merchantdescriptor, true) +
               "</search>"
-          ))
+          )))
           );
       }
 
@@ -1723,6 +1728,7 @@ namespace TaldeTo
               transaction.phone = Utility.XMLExtract(_Transaction, "phone");
               transaction.email = Utility.XMLExtract(_Transaction, "email");
               transaction.proc_response = Utility.XMLExtract(_Transaction, "proc_response");
+              transaction.clerkname = Utility.XMLExtract(_Transaction, "clerkname");
               transaction.po = Utility.XMLExtract(_Transaction, "po");
               transaction.salestax = Utility.XMLExtract(_Transaction, "salestax");
               transaction.salestaxtype = Utility.XMLExtract(_Transaction, "salestaxtype");

@@ -38,6 +38,7 @@ namespace GatewayStandIn
             data = XElement.Load(dataFile ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "gateway.xml"));
             AddLogin();
             AddTransact();
+            AddReports();
         }
 
         /// <summary>Listens on http://127.0.0.1:port (a free port when port is 0) until Stop.</summary>
