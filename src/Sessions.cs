@@ -323,25 +323,25 @@ namespace TaldeTo
 								gateid = 0;
 								completed = "";
 								cancelled = "";
-								reverseorder = "";
+								reverseorder = "1";
 						}
 
 						/// <summary>
 						/// Username, password, startdate and enddate are top-level parameters. All
 						/// other criteria travel together as one XML document in the searchxml
 						/// parameter. Password goes through Utility.defaulted with String.Empty as
-						/// the default.
+						/// the default. Every value is URL-encoded, searchxml as a whole.
 						/// </summary>
 						public string Serialize()
 						{
 								return
 										Utility.parameters(
-												Utility.required("username", username) +
-												Utility.and(Utility.defaulted("password", password, String.Empty)) +
-												Utility.and(Utility.required("startdate", startdate)) +
-												Utility.and(Utility.required("enddate", enddate)) +
+												Utility.required("username", Utility.UrlEncode(username)) +
+												Utility.and(Utility.defaulted("password", Utility.UrlEncode(password), String.Empty)) +
+												Utility.and(Utility.required("startdate", Utility.UrlEncode(startdate))) +
+												Utility.and(Utility.required("enddate", Utility.UrlEncode(enddate))) +
 												Utility.and(
-														Utility.required("searchxml",
+														Utility.required("searchxml", Utility.UrlEncode(
 																Utility.xml("search",
 																		Utility.xml("clientid", clientid.ToString(), true) +
 																		Utility.xml("siteid", siteid.ToString(), true) +
@@ -354,9 +354,9 @@ namespace TaldeTo
 																		Utility.xml("gateid", gateid.ToString(), true) +
 																		Utility.xml("completed", completed.ToString(), true) +
 																		Utility.xml("cancelled", cancelled.ToString(), true) +
-																		Utility.xml("reverseorder", "1", true),
+																		Utility.xml("reverseorder", reverseorder, true),
 																		false
-														)
+														))
 												)
 										)
 								);
@@ -1608,9 +1608,10 @@ namespace TaldeTo
 																
 							                                    // In each State element the abbreviation is read
 							                                    // from ABBR and the name from a nested State
-							                                    // element.
+							                                    // element, searched for after the record's own
+							                                    // open tag.
 							                                    fs.abbr = Utility.XMLExtract(d, "ABBR");
-							                                    fs.state = Utility.XMLExtract(d, "State");
+							                                    fs.state = Utility.XMLExtract(d.Substring(d.IndexOf('>') + 1), "State");
 																
 																states.Add(fs);
 														}

@@ -345,10 +345,8 @@ namespace TaldeTo
                 // A new client and handler are made for every call and are never disposed.
                 var client = GetHttpClient(proxy, usepreconfigproxy);
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
-                // The timeout is in seconds. Unlike the synchronous methods, 0 is not replaced
-                // with 30, and a TimeSpan of zero makes HttpClient throw, which the general catch
-                // then reports.
-                client.Timeout = new TimeSpan(0, 0, timeout);
+                // The timeout is in seconds. As in the synchronous methods, 0 means 30 seconds.
+                client.Timeout = new TimeSpan(0, 0, timeout == 0 ? 30 : timeout);
                 var content = new StringContent(postData);
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
                 var response = await client.PostAsync(new Uri(url), content);
@@ -965,13 +963,16 @@ namespace TaldeTo
                     }
                     continue;
                 }
-                // A '/' is ignored in every state except probation, so a slash in a value or a
-                // self-closing tag does not end a field. Example: in <a>x/y</a> the body becomes
-                // "xy" because the '/' is dropped.
+                // A '/' ends a field only in probation, right after the '<' of a closing tag. In a
+                // body it is kept as part of the value, so in <a>x/y</a> the body is "x/y";
+                // elsewhere, as in a self-closing tag, it is ignored.
                 if (c == '/')
                 {
                     switch (state)
                     {
+                        case parse_mode.body:
+                            data = data + c.ToString();
+                            break;
                         case parse_mode.probation:
                             state = parse_mode.endtag;
                             // The skip list is compared against the upper-cased tag, so

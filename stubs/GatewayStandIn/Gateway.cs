@@ -39,6 +39,7 @@ namespace GatewayStandIn
             AddLogin();
             AddTransact();
             AddReports();
+            AddSessions();
         }
 
         /// <summary>Listens on http://127.0.0.1:port (a free port when port is 0) until Stop.</summary>

@@ -33,7 +33,7 @@ namespace GatewayStandIn
                 { "transactiondate", t.Date.ToString("MM/dd/yyyy HH:mm:ss", Inv) }, { "transtype", t.TransType }, { "processor", "STANDIN" },
                 { "batchno", t.BatchId == 0 ? "" : t.BatchId.ToString() }, { "approved", t.Approved }, { "cardtype", t.CardType },
                 { "cardpresent", t["cardpresent"] }, { "proc_code", t.Approved == "Y" ? "00" : "05" },
-                { "cardnumber", t.Check ? "" : "XXXXXXXXXXXX" + t.Last4 }, { "amount", Money(t.Amount) }, { "authcode", t.AuthCode },
+                { "cardnumber", t.Check ? "" : "XXXXXXXXXXXX" + t.Last4 }, { "first6", t.First6 }, { "last4", t.Last4 }, { "amount", Money(t.Amount) }, { "authcode", t.AuthCode },
                 { "checkno", t["checkno"] }, { "routeno", t["routeno"] }, { "accountnumber", t.Check ? "XXXXX" + t.Last4 : "" },
                 { "voided", t.Voided ? "Y" : "N" }, { "requestingip", t["clientip"] }, { "firstname", t["first_name"] }, { "lastname", t["last_name"] },
                 { "address", t["address"] }, { "city", t["city"] }, { "state", t["state"] }, { "zip", t["zip"] }, { "country", t["country"] },
@@ -110,34 +110,31 @@ namespace GatewayStandIn
                 + Tag("netpaperchecks", Money(0m)) + Tag("netelectronicchecks", net("CHECK")) + Tag("netgiftcards", Money(0m)));
         }
 
-        /// <summary>Whether the transaction meets every non-blank criterion of the search (0 ids mean any).</summary>
-        static bool Matches(Txn t, XElement search)
+        /// <summary>
+        /// Whether a row meets every non-blank criterion of a search (0 ids mean any): amounts compare
+        /// as numbers, a card number by its first six and last four digits, cardpart with the last
+        /// four, server with the clerk name, hide_voids drops voided rows; others compare as text.
+        /// </summary>
+        static bool Matches(Dictionary<string, string> fields, XElement search)
         {
-            var fields = Fields(t);
             foreach (var criterion in search.Elements())
             {
                 string name = criterion.Name.LocalName.ToLowerInvariant(), want = criterion.Value.Trim(), have;
-                if (want == "" || name == "reverseorder" || (want == "0" && (name.EndsWith("id"))))
+                if (want == "" || name == "reverseorder" || (want == "0" && name.EndsWith("id")))
                     continue;
-                switch (name)
+                if (name == "hide_voids")
                 {
-                    case "hide_voids":
-                        if (Yes(want) && t.Voided) return false;
-                        continue;
-                    case "amount":
-                        if (Dec(want) != t.Amount) return false;
-                        continue;
-                    case "cardnumber":
-                        if (!(Digits(want).StartsWith(t.First6) && Digits(want).EndsWith(t.Last4)) || t.Check) return false;
-                        continue;
-                    case "cardpart":
-                        if (t.Check || !fields["cardnumber"].EndsWith(want)) return false;
-                        continue;
-                    case "server":
-                        name = "clerkname";
-                        break;
+                    if (Yes(want) && fields["voided"] == "Y") return false;
+                    continue;
                 }
-                if (!fields.TryGetValue(name, out have) || !string.Equals(have, want, StringComparison.OrdinalIgnoreCase))
+                if (name == "cardnumber")
+                {
+                    if (!Digits(want).StartsWith(fields["first6"]) || !Digits(want).EndsWith(fields["last4"])) return false;
+                    continue;
+                }
+                name = name == "server" ? "clerkname" : name == "cardpart" ? "last4" : name;
+                if (!fields.TryGetValue(name, out have)) return false;
+                if (name == "amount" || name == "approvedamt" ? Dec(have) != Dec(want) : !string.Equals(have, want, StringComparison.OrdinalIgnoreCase))
                     return false;
             }
             return true;
@@ -149,7 +146,7 @@ namespace GatewayStandIn
             XElement search;
             try { search = XElement.Parse(q["searchxml"] ?? ""); }
             catch (System.Xml.XmlException) { return Error(3, "searchxml is not a search document"); }
-            var found = transactions.Where(t => InRange(t.Date, q) && Matches(t, search));
+            var found = transactions.Where(t => InRange(t.Date, q) && Matches(Fields(t), search));
             found = (string)search.Element("reverseorder") == "1" ? found.OrderByDescending(t => t.GateId) : found.OrderBy(t => t.GateId);
             if (Int(q["maxrecords"]) > 0)
                 found = found.Take(Int(q["maxrecords"]));
