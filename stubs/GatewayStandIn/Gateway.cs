@@ -40,6 +40,7 @@ namespace GatewayStandIn
             AddTransact();
             AddReports();
             AddSessions();
+            AddImages();
         }
 
         /// <summary>Listens on http://127.0.0.1:port (a free port when port is 0) until Stop.</summary>
