@@ -377,11 +377,15 @@ namespace TaldeTo
                 {
                     string s = Utility.XMLExtract(xml, "datablock");
                     extraid = Utility.XMLExtractI(s, "extraid");
+                    gateid = Utility.XMLExtractI(s, "gateid");
+                    extrakey = Utility.XMLExtract(s, "extrakey");
                     List<string> ignorelist = new List<string>();
                     // The ignore list is stored uppercased, which suggests XMLExtractAll compares
-                    // names without regard to case. This keeps extraid, already held in its own
-                    // field, out of userfields.
+                    // names without regard to case. This keeps extraid, gateid and extrakey,
+                    // already held in their own fields, out of userfields.
                     ignorelist.Add("extraid".ToUpper());
+                    ignorelist.Add("gateid".ToUpper());
+                    ignorelist.Add("extrakey".ToUpper());
                     // Values are added to the dictionary created by Clear, so calling Deserialize
                     // twice without Clear mixes entries from both replies.
                     Utility.XMLExtractAll(s, userfields, ignorelist);

@@ -41,6 +41,7 @@ namespace GatewayStandIn
             AddReports();
             AddSessions();
             AddImages();
+            AddCryptoAndExtra();
         }
 
         /// <summary>Listens on http://127.0.0.1:port (a free port when port is 0) until Stop.</summary>
