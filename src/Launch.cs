@@ -51,12 +51,13 @@ namespace TaldeTo
         public static string GetURIProtocol(string uriString)
         {
             string sProtocol = uriString;
-            // Strips the 27-character "/Protocol?encodedLaunchUri=" prefix so the scheme of the
-            // wrapped URI can be read. The test is strictly greater than 27, so a string made of
-            // the prefix alone is left as is.
+            // Strips the 27-character "/Protocol?encodedLaunchUri=" prefix and unescapes the
+            // wrapped URI behind it, as GetEncodedLaunchUriValue does, so its scheme can be read.
+            // The test is strictly greater than 27, so a string made of the prefix alone is left
+            // as is.
             if (sProtocol.Length > 27)
                 if (sProtocol.Substring(0, 27) == "/Protocol?encodedLaunchUri=")
-                    sProtocol = sProtocol.Substring(27);
+                    sProtocol = Uri.UnescapeDataString(sProtocol.Substring(27));
 
             if (sProtocol.Contains(":"))
             {

@@ -18,8 +18,8 @@ namespace TaldeTo
         }
      
         /// <summary>
-        /// When Load fails, the built-in defaults are used and saved. When it succeeds, this method
-        /// still returns the empty local list, so the keys it uses come from whatever Load stored.
+        /// When Load fails, the built-in defaults are used and saved. When it succeeds, the keys
+        /// that Load read into AllowedKeys are returned.
         /// </summary>
         protected List<string> AllowedKeyFactory()
         {
@@ -30,6 +30,8 @@ namespace TaldeTo
                 Default_Keys(true, keys);
                 Save(true, keys);
             }
+            else
+                keys = AllowedKeys;
                         
             return (keys);
         }
@@ -47,6 +49,8 @@ namespace TaldeTo
                 Default_Keys(false, keys);
                 Save(false, keys);
             }            
+            else
+                keys = ForbiddenKeys;
 
             return (keys);
         }

@@ -229,7 +229,7 @@ namespace TaldeTo
             }
             else
             {
-                var message = "Error During Add(" + keyfixed + ", " + value + ") : Invalid Key";
+                var message = "Error During Add(" + key + ", " + value + ") : Invalid Key";
                 Errors.Add(message);
                 if (!suppress_exceptions)
                 {
@@ -330,8 +330,7 @@ namespace TaldeTo
             {
                 foreach (string key in Values.Keys)
                 {
-                    // As written, only keys found in Fields2Skip are written, and with no list
-                    // nothing is written.
+                    // Keys found in Fields2Skip are left out; with no list every key is written.
                     bool skip = true;
                     if (Fields2Skip != null)
                     {
