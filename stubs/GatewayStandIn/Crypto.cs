@@ -104,8 +104,9 @@ namespace GatewayStandIn
         /// <summary>The payment as an HTML fragment, or as a page built from it; script only when include_javascript is yes.</summary>
         Reply CryptoHtml(NameValueCollection q, bool page)
         {
+            if (User(q) == null) return Denied();
             var t = cryptoTransactions.FirstOrDefault(c => c.GateId == Int(q["gateid"]));
-            if (User(q) == null || t == null) return Text("Error: " + (t == null ? "unknown gateid" : "invalid username or password"));
+            if (t == null) return Error(4, "Unknown gateid");
             string html = "<div class=\"crypto-payment\"><p>Send " + FormatCryptoAmount(t) + " " + t.Currency.Attribute("crypto_currency").Value + " to</p>"
                 + "<p class=\"wallet\">" + t.Address + "</p><a href=\"" + HttpUtility.HtmlAttributeEncode(t.Uri) + "\">Open in wallet</a>"
                 + (Yes(q["include_javascript"]) ? "<script>function copyWallet() { navigator.clipboard.writeText('" + t.Address + "'); }</script>" : "") + "</div>";

@@ -87,8 +87,17 @@ namespace GatewayStandIn
             Func<NameValueCollection, Reply> handler;
             if (routes.TryGetValue(context.Request.Url.AbsolutePath, out handler))
             {
-                lock (sync)
-                    reply = handler(q);
+                // A request the stand-in can't compute (bad image data, say) is answered as an
+                // error instead of ending the process.
+                try
+                {
+                    lock (sync)
+                        reply = handler(q);
+                }
+                catch (Exception e)
+                {
+                    reply = Error(9, e.Message);
+                }
             }
             else
             {
@@ -148,8 +157,7 @@ namespace GatewayStandIn
 
         static int Int(string s)
         {
-            int i;
-            return int.TryParse(s, out i) ? i : 0;
+            return TaldeTo.Utility.safe_str_to_int(s, 0);
         }
 
         static decimal Dec(string s)
@@ -160,7 +168,7 @@ namespace GatewayStandIn
 
         static bool Yes(string s)
         {
-            return "|Y|YES|T|TRUE|1|".Contains("|" + (s ?? "").Trim().ToUpperInvariant() + "|");
+            return TaldeTo.Utility.safe_str_to_bool(s, false);
         }
 
         static bool InRange(DateTime when, NameValueCollection q)

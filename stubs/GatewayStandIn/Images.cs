@@ -26,7 +26,7 @@ namespace GatewayStandIn
                 routes[path + "images.asmx/Download" + k] = q => Download(q, k);
             }
             routes[path + "GetSignatureImage.ashx"] = GetSignatureImage;
-            routes[path + "getreceipt.asp"] = q => User(q) == null ? Text("Error: invalid username or password") : Text(ReceiptText(Find(Int(q["gateid"]))));
+            routes[path + "getreceipt.asp"] = GetReceipt;
             routes[path + "getsessionreceipt.asp"] = GetSessionReceipt;
             routes[path + "GetEMVReceiptData.asp"] = GetEMVReceiptData;
             routes[path + "GetReceiptImage.ashx"] = GetReceiptImage;
@@ -64,9 +64,9 @@ namespace GatewayStandIn
         /// <summary>The uploaded signature redrawn at the asked width and height (its own size for 0).</summary>
         Reply GetSignatureImage(NameValueCollection q)
         {
-            if (User(q) == null) return Text("Error: invalid username or password");
+            if (User(q) == null) return Denied();
             string[] image;
-            if (!images.TryGetValue(Int(q["gateid"]) + "Signature", out image)) return Text("Error: no signature for this gateid");
+            if (!images.TryGetValue(Int(q["gateid"]) + "Signature", out image)) return Error(4, "No signature image for this gateid");
             using (var signature = Image.FromStream(new MemoryStream(Convert.FromBase64String(image[1]))))
             using (var bitmap = new Bitmap(Int(q["width"]) > 0 ? Int(q["width"]) : signature.Width, Int(q["height"]) > 0 ? Int(q["height"]) : signature.Height))
             using (var graphics = Graphics.FromImage(bitmap))
@@ -79,7 +79,6 @@ namespace GatewayStandIn
 
         string ReceiptText(Txn t)
         {
-            if (t == null) return "Error: unknown gateid";
             var site = Site(t.SiteId);
             return string.Join("\r\n", (string)site.Element("dba"), (string)site.Element("address1"),
                 (string)site.Element("city") + ", " + (string)site.Element("state") + " " + (string)site.Element("zip"),
@@ -87,30 +86,37 @@ namespace GatewayStandIn
                 "Amount: " + Money(t.Amount), "Auth code: " + t.AuthCode, t.Approved == "Y" ? "APPROVED" : "DECLINED");
         }
 
+        Reply GetReceipt(NameValueCollection q)
+        {
+            if (User(q) == null) return Denied();
+            var t = Find(Int(q["gateid"]));
+            return t == null ? Error(4, "Unknown gateid") : Text(ReceiptText(t));
+        }
+
         Reply GetSessionReceipt(NameValueCollection q)
         {
-            if (User(q) == null) return Text("Error: invalid username or password");
+            if (User(q) == null) return Denied();
             Session s;
-            if (!sessions.TryGetValue(q["sessionid"] ?? "", out s)) return Text("Error: unknown sessionid");
-            return Text(s.Payment == null ? "Error: the session is not paid" : ReceiptText(s.Payment));
+            if (!sessions.TryGetValue(q["sessionid"] ?? "", out s)) return Error(4, "Unknown sessionid");
+            return s.Payment == null ? Error(5, "The session is not paid") : Text(ReceiptText(s.Payment));
         }
 
         Reply GetEMVReceiptData(NameValueCollection q)
         {
-            bool xml = q["xml"] == "1" || string.Equals(q["xml"], "yes", StringComparison.OrdinalIgnoreCase);
+            if (User(q) == null) return Denied();
             var t = Find(Int(q["gateid"]));
-            string error = User(q) == null ? "Invalid username or password" : t == null ? "Unknown gateid" : null;
-            if (xml)
-                return error != null ? Error(4, error) : Ok("<datablock>" + Tag("gateid", t.GateId) + Tag("emvtags", t.EmvTags) + "</datablock>");
-            return Text(error != null ? "Error: " + error : "GATEID: " + t.GateId + "\r\nEMVTAGS: " + t.EmvTags);
+            if (t == null) return Error(4, "Unknown gateid");
+            if (q["xml"] == "1" || string.Equals(q["xml"], "yes", StringComparison.OrdinalIgnoreCase))
+                return Ok("<datablock>" + Tag("gateid", t.GateId) + Tag("emvtags", t.EmvTags) + "</datablock>");
+            return Text("GATEID: " + t.GateId + "\r\nEMVTAGS: " + t.EmvTags);
         }
 
         /// <summary>The receipt text drawn into a PNG of the asked size, or that PNG as base64 text.</summary>
         Reply GetReceiptImage(NameValueCollection q)
         {
-            if (User(q) == null) return Text("Error: invalid username or password");
+            if (User(q) == null) return Denied();
             var t = Find(Int(q["gateid"]));
-            if (t == null) return Text("Error: unknown gateid");
+            if (t == null) return Error(4, "Unknown gateid");
             using (var bitmap = new Bitmap(Int(q["width"]) > 0 ? Int(q["width"]) : 320, Int(q["height"]) > 0 ? Int(q["height"]) : 240))
             using (var graphics = Graphics.FromImage(bitmap))
             using (var font = new Font(FontFamily.GenericMonospace, Dec(q["fontsize"]) > 0 ? (float)Dec(q["fontsize"]) : 10f))
@@ -134,7 +140,7 @@ namespace GatewayStandIn
         static Reply GetQRCode(NameValueCollection q)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(q["data"] ?? "");
-            if (bytes.Length == 0) return Text("Error: no data");
+            if (bytes.Length == 0) return Error(3, "No data");
             using (var bitmap = new Bitmap(126, 126))
             using (var graphics = Graphics.FromImage(bitmap))
             {

@@ -92,7 +92,7 @@ namespace TaldeTo.Tests
 
             Assert.StartsWith("<html><head><title>Crypto payment " + gateid + "</title>", page);
             Assert.Contains("<body><div class=\"crypto-payment\">", page);
-            Assert.Equal("Error: unknown gateid", crypto.GetCryptoHTMLPage(new Crypto.GetCryptoHTMLPageRequest(User, Password, 999999, true)).html);
+            Assert.Equal("Unknown gateid", Utility.XMLExtract(crypto.GetCryptoHTMLPage(new Crypto.GetCryptoHTMLPageRequest(User, Password, 999999, true)).html, "description"));
         }
 
         [Fact]

@@ -77,7 +77,7 @@ namespace TaldeTo.Tests
             Assert.Equal("Success", reply.response);
             Assert.Equal(new Size(200, 80), reply.image.Size);
             Assert.Equal("Error", none.response);
-            Assert.Equal("Error: no signature for this gateid", none.description);
+            Assert.Equal("No signature image for this gateid", Utility.XMLExtract(none.description, "description"));
             Assert.Null(none.image);
         }
 
@@ -100,7 +100,7 @@ namespace TaldeTo.Tests
             var sessions = gateway.Root().Sessions;
             string id = sessions.CreateSession(new Sessions.CreateSessionRequest { username = User, password = Password, clientid = 100, siteid = 101, formname = "Standard", amount = "33.00" }).sessionid;
             var request = new Images.GetSessionReceiptRequest(User, Password, id);
-            Assert.Equal("Error: the session is not paid", images.GetSessionReceipt(request).receipttext);
+            Assert.Equal("The session is not paid", Utility.XMLExtract(images.GetSessionReceipt(request).receipttext, "description"));
 
             new Http().Post(sessions.ShowSessionURL(id), "cardnumber=5105105105105100&expmonth=1&expyear=29");
 
