@@ -100,21 +100,20 @@ namespace GatewayStandIn
         Txn Charge(XElement site, string transtype, decimal amount, Dictionary<string, string> request)
         {
             var t = new Txn { GateId = ++lastGateId, ClientId = (int)site.Element("clientid"), SiteId = (int)site.Element("siteid"), TransType = (transtype ?? "").ToUpperInvariant(), Amount = amount, Request = request };
-            string card = Digits(t["cardnumber"]);
             t.Check = t["routeno"] != "" && t["accountno"] != "";
+            string digits = Digits(t.Check ? t["accountno"] : t["cardnumber"]);
+            t.Last4 = digits.Substring(Math.Max(0, digits.Length - 4));
             if (t.Check)
             {
                 t.CardType = "CHECK";
-                t.Last4 = Digits(t["accountno"]).Substring(Math.Max(0, Digits(t["accountno"]).Length - 4));
                 t.Approved = "Y";
                 t.Description = "Approved";
             }
             else
             {
-                bool valid = new TaldeTo.Validate().isValidCardNumber(card);
-                t.CardType = CardType(card);
-                t.First6 = card.Substring(0, Math.Min(6, card.Length));
-                t.Last4 = card.Substring(Math.Max(0, card.Length - 4));
+                bool valid = new TaldeTo.Validate().isValidCardNumber(digits);
+                t.CardType = CardType(digits);
+                t.First6 = digits.Substring(0, Math.Min(6, digits.Length));
                 t.Approved = valid && amount > 0 ? "Y" : "N";
                 t.Description = !valid ? "Declined: invalid card number" : amount <= 0 ? "Declined: invalid amount" : "Approved";
             }
