@@ -127,7 +127,7 @@ namespace GatewayStandIn
             var record = FindExtra(q);
             if (record == null)
                 extras.Add(record = new ExtraRecord { Id = extras.Count + 1, GateId = Int(q["gateid"]), Key = q["extrakey"] ?? "" });
-            record.Fields = q.AllKeys.Where(k => k != null && !ExtraKeys.Contains(k)).ToDictionary(k => k, k => q[k]);
+            record.Fields = UserFieldsOf(q, ExtraKeys);
             return Ok("<datablock>" + Tag("extraid", record.Id) + "</datablock>");
         }
 

@@ -171,6 +171,19 @@ namespace GatewayStandIn
             return TaldeTo.Utility.safe_str_to_bool(s, false);
         }
 
+        /// <summary>The posted fields other than the call's fixed ones: the user fields.</summary>
+        static Dictionary<string, string> UserFieldsOf(NameValueCollection q, string[] fixedKeys)
+        {
+            return q.AllKeys.Where(k => k != null && !fixedKeys.Contains(k)).ToDictionary(k => k, k => q[k]);
+        }
+
+        /// <summary>The searchxml document of a search, or null when it is not XML.</summary>
+        static XElement SearchOf(NameValueCollection q)
+        {
+            try { return XElement.Parse(q["searchxml"] ?? ""); }
+            catch (System.Xml.XmlException) { return null; }
+        }
+
         static bool InRange(DateTime when, NameValueCollection q)
         {
             DateTime start, end;

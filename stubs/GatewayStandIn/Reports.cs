@@ -143,9 +143,8 @@ namespace GatewayStandIn
         Reply SearchTransactions(NameValueCollection q)
         {
             if (User(q) == null) return Denied();
-            XElement search;
-            try { search = XElement.Parse(q["searchxml"] ?? ""); }
-            catch (System.Xml.XmlException) { return Error(3, "searchxml is not a search document"); }
+            var search = SearchOf(q);
+            if (search == null) return Error(3, "searchxml is not a search document");
             var found = transactions.Where(t => InRange(t.Date, q) && Matches(Fields(t), search));
             found = (string)search.Element("reverseorder") == "1" ? found.OrderByDescending(t => t.GateId) : found.OrderBy(t => t.GateId);
             if (Int(q["maxrecords"]) > 0)

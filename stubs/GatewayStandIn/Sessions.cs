@@ -56,11 +56,6 @@ namespace GatewayStandIn
             return handler(s);
         }
 
-        static Dictionary<string, string> UserFieldsOf(NameValueCollection q)
-        {
-            return q.AllKeys.Where(k => k != null && !SessionKeys.Contains(k)).ToDictionary(k => k, k => q[k]);
-        }
-
         Reply CreateSession(NameValueCollection q)
         {
             if (User(q) == null) return Denied();
@@ -71,7 +66,7 @@ namespace GatewayStandIn
             {
                 Id = Guid.NewGuid().ToString("N"), Seq = ++lastSession, ClientId = (int)site.Element("clientid"), SiteId = (int)site.Element("siteid"), PriceId = Int(q["priceid"]),
                 FormName = q["formname"] ?? "", FormId = form == null ? 0 : (int)form.Attribute("formid"),
-                TransType = string.IsNullOrEmpty(q["transtype"]) ? "SALE" : q["transtype"].ToUpperInvariant(), Amount = Dec(q["amount"]), UserFields = UserFieldsOf(q)
+                TransType = string.IsNullOrEmpty(q["transtype"]) ? "SALE" : q["transtype"].ToUpperInvariant(), Amount = Dec(q["amount"]), UserFields = UserFieldsOf(q, SessionKeys)
             };
             sessions.Add(s.Id, s);
             return Ok(Tag("sessionid", s.Id));
@@ -80,7 +75,7 @@ namespace GatewayStandIn
         /// <summary>The session's state and payment; with waitforcompleted, waits up to wait seconds for the payment.</summary>
         Reply CheckSession(NameValueCollection q, Session s)
         {
-            foreach (var field in UserFieldsOf(q))
+            foreach (var field in UserFieldsOf(q, SessionKeys))
                 s.UserFields[field.Key] = field.Value;
             var until = DateTime.Now.AddSeconds(Int(q["wait"]));
             while (Yes(q["waitforcompleted"]) && !s.Completed && DateTime.Now < until)
@@ -155,9 +150,8 @@ namespace GatewayStandIn
         Reply SearchSessions(NameValueCollection q)
         {
             if (User(q) == null) return Denied();
-            XElement search;
-            try { search = XElement.Parse(q["searchxml"] ?? ""); }
-            catch (System.Xml.XmlException) { return Error(3, "searchxml is not a search document"); }
+            var search = SearchOf(q);
+            if (search == null) return Error(3, "searchxml is not a search document");
             var found = sessions.Values.Where(s => InRange(s.Date, q) && Matches(Fields(s, Site(s.SiteId)), search));
             found = (string)search.Element("reverseorder") == "1" ? found.OrderByDescending(s => s.Seq) : found.OrderBy(s => s.Seq);
             return Ok("<Sessions>" + string.Concat(found.Select(s => "<Session>" + string.Concat(Fields(s, Site(s.SiteId)).Select(p => Tag(p.Key, p.Value))) + "</Session>")) + "</Sessions>");
