@@ -1181,11 +1181,10 @@ namespace TaldeTo
         {
             // Truncates toward zero rather than rounding. Example: 12.349 becomes 1234.9, then
             // 1234, then 12.34, and prints as "12.34". A negative value is cut toward zero the
-            // same way, so -1.239 becomes -1.23. Binary floating point can cut one unit low, so
-            // 0.29 may come out as 0.28.
-            d *= Math.Pow(10, decimalPlaces);
-            d = Math.Truncate(d);
-            d /= Math.Pow(10, decimalPlaces);
+            // same way, so -1.239 becomes -1.23. The cut runs on a decimal, so an amount with no
+            // more digits than asked, such as 0.29, is kept as it is.
+            decimal m = (decimal)Math.Pow(10, decimalPlaces);
+            d = (double)(Math.Truncate((decimal)d * m) / m);
 
             // The N format adds group separators based on the current culture. Example: 1234.5
             // prints as "1,234.50" in en-US. Because of this the output may not parse back as a

@@ -39,8 +39,8 @@ namespace GatewayStandIn
             routes["/wswebservices/ProcessCryptoTransaction.asp"] = ProcessCryptoTransaction;
             routes["/soft/GetCryptoTransaction.asp"] = q => WithCrypto(q, c => Ok(CryptoReply(c)));
             routes["/soft/GetCryptoTransactionStatus.asp"] = q => WithCrypto(q, c => Ok(CryptoStatus(c)));
-            routes["/soft/GetCryptoTransactionHTML.asp"] = q => CryptoHtml(q, false);
-            routes["/soft/GetCryptoHTMLPage.asp"] = q => CryptoHtml(q, true);
+            routes["/soft/GetCryptoTransactionHTML.asp"] = q => Plain(CryptoHtml(q, false));
+            routes["/soft/GetCryptoHTMLPage.asp"] = q => Plain(CryptoHtml(q, true));
             routes["/wswebservices/SendCryptoWallet.asp"] = q => WithCrypto(q, c => Ok(Delivery("email_result", q["send_wallet_email"], q["email"])
                 + Delivery("cc_result", q["send_cc"], q["cc_email"]) + Delivery("sms_result", q["send_wallet_sms"], q["phone"])));
             routes["/soft/GetCryptoCurrencies.asp"] = q => User(q) == null ? Denied()

@@ -22,6 +22,8 @@ namespace GatewayStandIn
         {
             public byte[] Body;
             public string ContentType;
+            public bool Refused;
+            public int Status = 200;
         }
 
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
@@ -101,9 +103,10 @@ namespace GatewayStandIn
             }
             else
             {
-                context.Response.StatusCode = 404;
                 reply = Text("No such endpoint: " + context.Request.Url.AbsolutePath);
+                reply.Status = 404;
             }
+            context.Response.StatusCode = reply.Status;
             context.Response.ContentType = reply.ContentType;
             context.Response.ContentLength64 = reply.Body.Length;
             context.Response.OutputStream.Write(reply.Body, 0, reply.Body.Length);
@@ -124,7 +127,17 @@ namespace GatewayStandIn
 
         static Reply Error(int code, string description)
         {
-            return Text("<response>Error</response><responsecode>" + code + "</responsecode><description>" + Enc(description) + "</description>", "text/xml; charset=utf-8");
+            var reply = Text("<response>Error</response><responsecode>" + code + "</responsecode><description>" + Enc(description) + "</description>", "text/xml; charset=utf-8");
+            reply.Refused = true;
+            return reply;
+        }
+
+        /// <summary>For an endpoint the library reads as plain text or an image, where it tells a refusal
+        /// only by the HTTP status: a refusal is answered 400, with the same error body.</summary>
+        static Reply Plain(Reply reply)
+        {
+            if (reply.Refused) reply.Status = 400;
+            return reply;
         }
 
         static Reply Denied()

@@ -25,14 +25,15 @@ namespace GatewayStandIn
                 routes[path + "images.asmx/Upload" + k] = q => Upload(q, k);
                 routes[path + "images.asmx/Download" + k] = q => Download(q, k);
             }
-            routes[path + "GetSignatureImage.ashx"] = GetSignatureImage;
-            routes[path + "getreceipt.asp"] = GetReceipt;
-            routes[path + "getsessionreceipt.asp"] = GetSessionReceipt;
-            routes[path + "GetEMVReceiptData.asp"] = GetEMVReceiptData;
-            routes[path + "GetReceiptImage.ashx"] = GetReceiptImage;
+            routes[path + "GetSignatureImage.ashx"] = q => Plain(GetSignatureImage(q));
+            routes[path + "getreceipt.asp"] = q => Plain(GetReceipt(q));
+            routes[path + "getsessionreceipt.asp"] = q => Plain(GetSessionReceipt(q));
+            // The XML form is read through HttpPost, whose async form drops the body of a refused post.
+            routes[path + "GetEMVReceiptData.asp"] = q => AsXml(q) ? GetEMVReceiptData(q) : Plain(GetEMVReceiptData(q));
+            routes[path + "GetReceiptImage.ashx"] = q => Plain(GetReceiptImage(q));
             routes[path + "sendreceipt.asp"] = q => SendReceipt(q, Find(Int(q["gateid"])) == null ? "Unknown gateid" : null);
             routes[path + "sendsessionreceipt.asp"] = q => SendReceipt(q, sessions.ContainsKey(q["sessionid"] ?? "") ? null : "Unknown sessionid");
-            routes[path + "GetQRCode.ashx"] = GetQRCode;
+            routes[path + "GetQRCode.ashx"] = q => Plain(GetQRCode(q));
         }
 
         static Reply Png(Bitmap bitmap)
@@ -106,9 +107,14 @@ namespace GatewayStandIn
             if (User(q) == null) return Denied();
             var t = Find(Int(q["gateid"]));
             if (t == null) return Error(4, "Unknown gateid");
-            if (q["xml"] == "1" || string.Equals(q["xml"], "yes", StringComparison.OrdinalIgnoreCase))
+            if (AsXml(q))
                 return Ok("<datablock>" + Tag("gateid", t.GateId) + Tag("emvtags", t.EmvTags) + "</datablock>");
             return Text("GATEID: " + t.GateId + "\r\nEMVTAGS: " + t.EmvTags);
+        }
+
+        static bool AsXml(NameValueCollection q)
+        {
+            return q["xml"] == "1" || string.Equals(q["xml"], "yes", StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>The receipt text drawn into a PNG of the asked size, or that PNG as base64 text.</summary>

@@ -34,6 +34,7 @@ namespace GatewayStandIn
                 { "batchno", t.BatchId == 0 ? "" : t.BatchId.ToString() }, { "approved", t.Approved }, { "cardtype", t.CardType },
                 { "cardpresent", t["cardpresent"] }, { "proc_code", t.Approved == "Y" ? "00" : "05" },
                 { "cardnumber", t.Check ? "" : "XXXXXXXXXXXX" + t.Last4 }, { "first6", t.First6 }, { "last4", t.Last4 }, { "amount", Money(t.Amount) }, { "authcode", t.AuthCode },
+                { "cvv2reply", Cvv2Reply(t) }, { "avsreply", AvsReply(t) },
                 { "checkno", t["checkno"] }, { "routeno", t["routeno"] }, { "accountnumber", t.Check ? "XXXXX" + t.Last4 : "" },
                 { "voided", t.Voided ? "Y" : "N" }, { "requestingip", t["clientip"] }, { "firstname", t["first_name"] }, { "lastname", t["last_name"] },
                 { "address", t["address"] }, { "city", t["city"] }, { "state", t["state"] }, { "zip", t["zip"] }, { "country", t["country"] },

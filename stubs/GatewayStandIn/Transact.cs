@@ -67,6 +67,9 @@ namespace GatewayStandIn
 
         static string CardType(string card)
         {
+            string prefix = card.Length > 2 ? card.Substring(0, 3) : card;
+            if (prefix.StartsWith("36") || prefix.StartsWith("38") || string.CompareOrdinal(prefix, "300") >= 0 && string.CompareOrdinal(prefix, "305") <= 0) return "DINERS";
+            if (prefix.StartsWith("35")) return "JCB";
             switch (card.Length > 0 ? card[0] : ' ')
             {
                 case '3': return "AMEX";
@@ -159,10 +162,21 @@ namespace GatewayStandIn
             return TransactionReply(t, t.Description);
         }
 
+        /// <summary>The CVV2 match (M) when a cvv2 was sent, and the address match (Y) when a zip was sent.</summary>
+        static string Cvv2Reply(Txn t)
+        {
+            return t["cvv2"] != "" ? "M" : "";
+        }
+
+        static string AvsReply(Txn t)
+        {
+            return t["zip"] != "" ? "Y" : "";
+        }
+
         static Reply TransactionReply(Txn t, string description)
         {
             string reply = Tag("authcode", t.AuthCode) + Tag("approved", t.Approved)
-                + Tag("cvv2reply", t["cvv2"] != "" ? "M" : "") + Tag("avsreply", t["zip"] != "" ? "Y" : "")
+                + Tag("cvv2reply", Cvv2Reply(t)) + Tag("avsreply", AvsReply(t))
                 + Tag("gateid", t.GateId) + Tag("bankid", t.SiteId) + Tag("invoiceno", t["client_transref"])
                 + Tag("firstname", t["first_name"]) + Tag("lastname", t["last_name"])
                 + Tag("cardtype", t.CardType) + Tag("last4", t.Last4) + Tag("expmonth", t["expmonth"]) + Tag("expyear", t["expyear"])

@@ -92,7 +92,9 @@ namespace TaldeTo.Tests
 
             Assert.StartsWith("<html><head><title>Crypto payment " + gateid + "</title>", page);
             Assert.Contains("<body><div class=\"crypto-payment\">", page);
-            Assert.Equal("Unknown gateid", Utility.XMLExtract(crypto.GetCryptoHTMLPage(new Crypto.GetCryptoHTMLPageRequest(User, Password, 999999, true)).html, "description"));
+            var unknown = crypto.GetCryptoHTMLPage(new Crypto.GetCryptoHTMLPageRequest(User, Password, 999999, true));
+            Assert.Equal("", unknown.html);
+            Assert.Equal("Unknown gateid", Utility.XMLExtract(unknown.recvdata, "description"));
         }
 
         [Fact]

@@ -87,11 +87,14 @@ namespace TaldeTo.Tests
             int gateid = Sale("18.25");
 
             var reply = images.GetReceipt(new Images.GetReceiptRequest(User, Password, gateid));
+            var refused = images.GetReceipt(new Images.GetReceiptRequest(User, "wrong", gateid));
 
             Assert.StartsWith("Demo Shop Main Street", reply.receipttext);
             Assert.Contains("Amount: 18.25", reply.receipttext);
             Assert.Contains("SALE VISA ****1111", reply.receipttext);
             Assert.Contains("Auth code: A" + gateid.ToString("D5"), reply.receipttext);
+            Assert.Equal("Error", refused.response);
+            Assert.Equal("Invalid username or password", Utility.XMLExtract(refused.description, "description"));
         }
 
         [Fact]
@@ -100,7 +103,8 @@ namespace TaldeTo.Tests
             var sessions = gateway.Root().Sessions;
             string id = sessions.CreateSession(new Sessions.CreateSessionRequest { username = User, password = Password, clientid = 100, siteid = 101, formname = "Standard", amount = "33.00" }).sessionid;
             var request = new Images.GetSessionReceiptRequest(User, Password, id);
-            Assert.Equal("The session is not paid", Utility.XMLExtract(images.GetSessionReceipt(request).receipttext, "description"));
+            var unpaid = images.GetSessionReceipt(request);
+            Assert.Equal(new[] { "Error", "The session is not paid" }, new[] { unpaid.response, Utility.XMLExtract(unpaid.description, "description") });
 
             new Http().Post(sessions.ShowSessionURL(id), "cardnumber=5105105105105100&expmonth=1&expyear=29");
 

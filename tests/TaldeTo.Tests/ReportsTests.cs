@@ -127,14 +127,19 @@ namespace TaldeTo.Tests
             Post("SALE", Visa, "10.00");
             Post("CREDIT", Master, "4.00");
             Post("AUTH", Visa, "99.00");
+            Post("SALE", "30569309025904", "7.00");
+            Post("SALE", "3530111333300000", "2.00");
 
             var after = reports.GetDailySummary(request);
 
             Func<string, decimal> d = s => decimal.Parse(s, CultureInfo.InvariantCulture);
-            Assert.Equal(int.Parse(before.totaltransactions) + 2, int.Parse(after.totaltransactions));
+            Assert.Equal(int.Parse(before.totaltransactions) + 4, int.Parse(after.totaltransactions));
             Assert.Equal(d(before.netvisa) + 10m, d(after.netvisa));
             Assert.Equal(d(before.netmastercard) - 4m, d(after.netmastercard));
-            Assert.Equal(d(before.netamount) + 6m, d(after.netamount));
+            Assert.Equal(d(before.netdiners) + 7m, d(after.netdiners));
+            Assert.Equal(d(before.netjcb) + 2m, d(after.netjcb));
+            Assert.Equal(d(before.netamex), d(after.netamex));
+            Assert.Equal(d(before.netamount) + 15m, d(after.netamount));
         }
 
         [Fact]
@@ -170,7 +175,12 @@ namespace TaldeTo.Tests
         [Fact]
         public void GetTransactionDetailsReadsOneTransactionAndRefusesAnUnknownGateid()
         {
-            int gateid = Post("SALE", Master, "21.00", "Hopper");
+            var request = GatewayFixture.Card("SALE", Master, "21.00", 201);
+            request.clientid = 200;
+            request.lastname = "Hopper";
+            request.cvv2 = "123";
+            request.zip = "10001";
+            int gateid = int.Parse(transact.ProcessTransaction(request).gateid);
 
             var reply = reports.GetTransactionDetails(new Reports.GetTransactionDetailsRequest(User, Password, gateid));
             var unknown = reports.GetTransactionDetails(new Reports.GetTransactionDetailsRequest(User, Password, 999999));
@@ -178,6 +188,7 @@ namespace TaldeTo.Tests
             Assert.Equal(new[] { "Hopper", "Sam", "21.00", "MASTERCARD", "SALE" },
                 new[] { reply.transaction.lastname, reply.transaction.clerkname, reply.transaction.amount, reply.transaction.cardtype, reply.transaction.transtype });
             Assert.Equal(201, reply.transaction.siteid);
+            Assert.Equal(new[] { "M", "Y" }, new[] { reply.transaction.cvv2reply, reply.transaction.avsreply });
             Assert.Equal("Error", unknown.response);
             Assert.Equal(0, unknown.transaction.gateid);
         }

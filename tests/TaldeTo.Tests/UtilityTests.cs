@@ -55,6 +55,7 @@ namespace TaldeTo.Tests
             Assert.Equal(2.5, Utility.safe_str_to_double("2.5", 0));
             Assert.Equal(-1, Utility.safe_str_to_double("two", -1));
             Assert.Equal("12.34", Utility.safe_str_to_amount("12.349", "x"));
+            Assert.Equal("19.99", Utility.safe_str_to_amount("19.99", "x"));
             Assert.Equal("x", Utility.safe_str_to_amount("", "x"));
             Assert.Equal(new DateTime(2026, 12, 1), Utility.safe_str_to_date("2026-12-01", DateTime.MinValue));
             Assert.Equal(DateTime.MinValue, Utility.safe_str_to_datetime("not a date", DateTime.MinValue));
