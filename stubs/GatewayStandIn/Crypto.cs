@@ -39,8 +39,8 @@ namespace GatewayStandIn
             routes["/wswebservices/ProcessCryptoTransaction.asp"] = ProcessCryptoTransaction;
             routes["/soft/GetCryptoTransaction.asp"] = q => WithCrypto(q, c => Ok(CryptoReply(c)));
             routes["/soft/GetCryptoTransactionStatus.asp"] = q => WithCrypto(q, c => Ok(CryptoStatus(c)));
-            routes["/soft/GetCryptoTransactionHTML.asp"] = q => Plain(CryptoHtml(q, false));
-            routes["/soft/GetCryptoHTMLPage.asp"] = q => Plain(CryptoHtml(q, true));
+            routes["/soft/GetCryptoTransactionHTML.asp"] = q => Plain(WithCrypto(q, c => CryptoHtml(q, c, false)));
+            routes["/soft/GetCryptoHTMLPage.asp"] = q => Plain(WithCrypto(q, c => CryptoHtml(q, c, true)));
             routes["/wswebservices/SendCryptoWallet.asp"] = q => WithCrypto(q, c => Ok(Delivery("email_result", q["send_wallet_email"], q["email"])
                 + Delivery("cc_result", q["send_cc"], q["cc_email"]) + Delivery("sms_result", q["send_wallet_sms"], q["phone"])));
             routes["/soft/GetCryptoCurrencies.asp"] = q => User(q) == null ? Denied()
@@ -102,11 +102,8 @@ namespace GatewayStandIn
         }
 
         /// <summary>The payment as an HTML fragment, or as a page built from it; script only when include_javascript is yes.</summary>
-        Reply CryptoHtml(NameValueCollection q, bool page)
+        static Reply CryptoHtml(NameValueCollection q, CryptoTxn t, bool page)
         {
-            if (User(q) == null) return Denied();
-            var t = cryptoTransactions.FirstOrDefault(c => c.GateId == Int(q["gateid"]));
-            if (t == null) return Error(4, "Unknown gateid");
             string html = "<div class=\"crypto-payment\"><p>Send " + FormatCryptoAmount(t) + " " + t.Currency.Attribute("crypto_currency").Value + " to</p>"
                 + "<p class=\"wallet\">" + t.Address + "</p><a href=\"" + HttpUtility.HtmlAttributeEncode(t.Uri) + "\">Open in wallet</a>"
                 + (Yes(q["include_javascript"]) ? "<script>function copyWallet() { navigator.clipboard.writeText('" + t.Address + "'); }</script>" : "") + "</div>";

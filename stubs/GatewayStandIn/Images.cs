@@ -22,17 +22,21 @@ namespace GatewayStandIn
             foreach (var kind in new[] { "Check", "Signature", "Receipt" })
             {
                 string k = kind;
-                routes[path + "images.asmx/Upload" + k] = q => Upload(q, k);
+                routes[path + "images.asmx/Upload" + k] = q => WithTransaction(q, t => Upload(q, t, k));
                 routes[path + "images.asmx/Download" + k] = q => Download(q, k);
             }
             routes[path + "GetSignatureImage.ashx"] = q => Plain(GetSignatureImage(q));
-            routes[path + "getreceipt.asp"] = q => Plain(GetReceipt(q));
-            routes[path + "getsessionreceipt.asp"] = q => Plain(GetSessionReceipt(q));
-            // The XML form is read through HttpPost, whose async form drops the body of a refused post.
-            routes[path + "GetEMVReceiptData.asp"] = q => AsXml(q) ? GetEMVReceiptData(q) : Plain(GetEMVReceiptData(q));
-            routes[path + "GetReceiptImage.ashx"] = q => Plain(GetReceiptImage(q));
-            routes[path + "sendreceipt.asp"] = q => SendReceipt(q, Find(Int(q["gateid"])) == null ? "Unknown gateid" : null);
-            routes[path + "sendsessionreceipt.asp"] = q => SendReceipt(q, sessions.ContainsKey(q["sessionid"] ?? "") ? null : "Unknown sessionid");
+            routes[path + "getreceipt.asp"] = q => Plain(WithTransaction(q, t => Text(ReceiptText(t))));
+            routes[path + "getsessionreceipt.asp"] = q => Plain(WithSession(q, s => s.Payment == null ? Error(5, "The session is not paid") : Text(ReceiptText(s.Payment))));
+            routes[path + "GetEMVReceiptData.asp"] = q =>
+            {
+                // The XML form is read through HttpPost, whose async form drops the body of a refused post.
+                var reply = WithTransaction(q, t => GetEMVReceiptData(q, t));
+                return AsXml(q) ? reply : Plain(reply);
+            };
+            routes[path + "GetReceiptImage.ashx"] = q => Plain(WithTransaction(q, t => GetReceiptImage(q, t)));
+            routes[path + "sendreceipt.asp"] = q => WithTransaction(q, t => SendReceipt(q));
+            routes[path + "sendsessionreceipt.asp"] = q => WithSession(q, s => SendReceipt(q));
             routes[path + "GetQRCode.ashx"] = q => Plain(GetQRCode(q));
         }
 
@@ -45,11 +49,8 @@ namespace GatewayStandIn
             }
         }
 
-        Reply Upload(NameValueCollection q, string kind)
+        Reply Upload(NameValueCollection q, Txn t, string kind)
         {
-            if (User(q) == null) return Denied();
-            var t = Find(Int(q["gateid"]));
-            if (t == null) return Error(4, "Unknown gateid");
             images[t.GateId + kind] = new[] { q["filetype"] ?? "", q["imagedata"] ?? "" };
             return Ok(Tag("datablock", kind + " image stored for gateid " + t.GateId));
         }
@@ -87,26 +88,8 @@ namespace GatewayStandIn
                 "Amount: " + Money(t.Amount), "Auth code: " + t.AuthCode, t.Approved == "Y" ? "APPROVED" : "DECLINED");
         }
 
-        Reply GetReceipt(NameValueCollection q)
+        static Reply GetEMVReceiptData(NameValueCollection q, Txn t)
         {
-            if (User(q) == null) return Denied();
-            var t = Find(Int(q["gateid"]));
-            return t == null ? Error(4, "Unknown gateid") : Text(ReceiptText(t));
-        }
-
-        Reply GetSessionReceipt(NameValueCollection q)
-        {
-            if (User(q) == null) return Denied();
-            Session s;
-            if (!sessions.TryGetValue(q["sessionid"] ?? "", out s)) return Error(4, "Unknown sessionid");
-            return s.Payment == null ? Error(5, "The session is not paid") : Text(ReceiptText(s.Payment));
-        }
-
-        Reply GetEMVReceiptData(NameValueCollection q)
-        {
-            if (User(q) == null) return Denied();
-            var t = Find(Int(q["gateid"]));
-            if (t == null) return Error(4, "Unknown gateid");
             if (AsXml(q))
                 return Ok("<datablock>" + Tag("gateid", t.GateId) + Tag("emvtags", t.EmvTags) + "</datablock>");
             return Text("GATEID: " + t.GateId + "\r\nEMVTAGS: " + t.EmvTags);
@@ -118,11 +101,8 @@ namespace GatewayStandIn
         }
 
         /// <summary>The receipt text drawn into a PNG of the asked size, or that PNG as base64 text.</summary>
-        Reply GetReceiptImage(NameValueCollection q)
+        Reply GetReceiptImage(NameValueCollection q, Txn t)
         {
-            if (User(q) == null) return Denied();
-            var t = Find(Int(q["gateid"]));
-            if (t == null) return Error(4, "Unknown gateid");
             using (var bitmap = new Bitmap(Int(q["width"]) > 0 ? Int(q["width"]) : 320, Int(q["height"]) > 0 ? Int(q["height"]) : 240))
             using (var graphics = Graphics.FromImage(bitmap))
             using (var font = new Font(FontFamily.GenericMonospace, Dec(q["fontsize"]) > 0 ? (float)Dec(q["fontsize"]) : 10f))
@@ -135,10 +115,8 @@ namespace GatewayStandIn
             }
         }
 
-        Reply SendReceipt(NameValueCollection q, string unknown)
+        static Reply SendReceipt(NameValueCollection q)
         {
-            if (User(q) == null) return Denied();
-            if (unknown != null) return Error(4, unknown);
             return Ok(Delivery("email_result", q["send_email"], q["email"]) + Delivery("cc_result", q["send_cc"], q["cc_email"]) + Delivery("sms_result", q["send_sms"], q["phone"]));
         }
 

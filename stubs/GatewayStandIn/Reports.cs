@@ -21,7 +21,7 @@ namespace GatewayStandIn
             routes[path + "GetBatchSummary2"] = GetBatchSummary;
             routes[path + "GetDailySummary"] = GetDailySummary;
             routes[path + "SearchTransactions5"] = SearchTransactions;
-            routes[path + "GetTransactionDetails4"] = GetTransactionDetails;
+            routes[path + "GetTransactionDetails4"] = q => WithTransaction(q, t => Ok(Row("Transaction", t)));
         }
 
         /// <summary>A stored transaction as the report rows carry it, keyed by tag.</summary>
@@ -153,14 +153,6 @@ namespace GatewayStandIn
             if (Yes(q["recordcountonly"]))
                 return Ok("<Transactions>" + Tag("recordcount", found.Count()) + "</Transactions>");
             return Ok("<Transactions>" + string.Concat(found.Select(t => Row("Transaction", t))) + "</Transactions>");
-        }
-
-        Reply GetTransactionDetails(NameValueCollection q)
-        {
-            if (User(q) == null) return Denied();
-            var t = Find(Int(q["gateid"]));
-            if (t == null) return Error(4, "Unknown gateid");
-            return Ok(Row("Transaction", t));
         }
     }
 }

@@ -48,7 +48,7 @@ namespace GatewayStandIn
         {
             routes["/wswebservices/transact.asmx/ProcessTransaction"] = ProcessTransaction;
             routes["/wswebservices/transact.asmx/CloseBatch"] = CloseBatch;
-            routes["/soft/ProcessTransactionCompletion.asp"] = ProcessTransactionCompletion;
+            routes["/soft/ProcessTransactionCompletion.asp"] = q => WithTransaction(q, t => { t.EmvTags = q["emvtags"] ?? ""; return Ok("", "Completion stored"); });
             routes["/soft/getsurcharge.asp"] = GetSurcharge;
             routes["/soft/getconveniencefee.asp"] = GetConvenienceFee;
             routes["/soft/getbincount.asp"] = GetBINCount;
@@ -58,6 +58,14 @@ namespace GatewayStandIn
         Txn Find(int gateid)
         {
             return transactions.FirstOrDefault(t => t.GateId == gateid);
+        }
+
+        /// <summary>Runs the handler on the stored transaction the request's gateid names, after checking the credentials.</summary>
+        Reply WithTransaction(NameValueCollection q, Func<Txn, Reply> handler)
+        {
+            if (User(q) == null) return Denied();
+            var t = Find(Int(q["gateid"]));
+            return t == null ? Error(4, "Unknown gateid") : handler(t);
         }
 
         static string Digits(string s)
@@ -203,15 +211,6 @@ namespace GatewayStandIn
             batch.Txns.ForEach(t => t.BatchId = batch.Id);
             batches.Add(batch);
             return Ok("<datablock>" + Tag("batchid", batch.Id) + Tag("batchnumber", batch.Number) + Tag("recordcount", batch.Txns.Count) + Tag("total", Money(Net(batch.Txns))) + "</datablock>");
-        }
-
-        Reply ProcessTransactionCompletion(NameValueCollection q)
-        {
-            if (User(q) == null) return Denied();
-            var t = Find(Int(q["gateid"]));
-            if (t == null) return Error(4, "Unknown gateid");
-            t.EmvTags = q["emvtags"] ?? "";
-            return Ok("", "Completion stored");
         }
 
         Reply GetSurcharge(NameValueCollection q)
