@@ -117,6 +117,10 @@ namespace TaldeTo
             var headers = new List<KeyValuePair<string, string>>();
             foreach (var header in response.Headers)
                 headers.Add(new KeyValuePair<string, string>(header.Key, JoinStrings(header.Value, "; ")));
+            // Content-Type, Content-Length and the other body headers live on the content.
+            if (response.Content != null)
+                foreach (var header in response.Content.Headers)
+                    headers.Add(new KeyValuePair<string, string>(header.Key, JoinStrings(header.Value, "; ")));
             return headers;
         }
         private static string JoinStrings(IEnumerable<string> stringCollection, string separator)

@@ -81,12 +81,13 @@ namespace TaldeTo
                 int iPos = uriString.IndexOf("://") + 3;
 
                 sAction = uriString.Substring(iPos);
-                pathTokens = sAction.Split('/');
-                sAction = pathTokens[pathTokens.GetUpperBound(0)];
-
+                // The query is cut off first, so a '/' inside it does not split the path.
                 iPos = sAction.IndexOf('?');
                 if (iPos > 0)
                     sAction = sAction.Substring(0, iPos);
+
+                pathTokens = sAction.Split('/');
+                sAction = pathTokens[pathTokens.GetUpperBound(0)];
 
                 return sAction;
             }
@@ -101,8 +102,8 @@ namespace TaldeTo
             int iPos = uri.IndexOf('?') + 1;
             string query = uri.Substring(iPos);
             string[] tokens = query.Split('&');
-            // Dictionary.Add throws ArgumentException on a repeated key, so a query that names the
-            // same parameter twice fails here. An empty query yields one entry whose key is empty.
+            // A repeated key keeps its last value. An empty query yields one entry whose key is
+            // empty.
             Dictionary<string, string> result = new Dictionary<string, string>(tokens.Length);
 
             foreach (string s in tokens)
@@ -111,9 +112,9 @@ namespace TaldeTo
                 // A token without '=' is kept as a key with an empty value, so flags like "kiosk"
                 // still show up.
                 if (pair.Length == 1)
-                    result.Add(Uri.UnescapeDataString(pair[0]), "");
+                    result[Uri.UnescapeDataString(pair[0])] = "";
                 else
-                    result.Add(Uri.UnescapeDataString(pair[0]), Uri.UnescapeDataString(pair[1]));
+                    result[Uri.UnescapeDataString(pair[0])] = Uri.UnescapeDataString(pair[1]);
             }
 
             return result;

@@ -780,7 +780,7 @@ namespace TaldeTo
               string d = (_SettledBatches ?? "");
               while (s.Contains("</SETTLEDBATCHRECORD>"))
               {
-                string t = d.Substring(0, s.IndexOf("</SETTLEDBATCHRECORD>") + 14);
+                string t = d.Substring(0, s.IndexOf("</SETTLEDBATCHRECORD>") + 21);
                 s = s.Remove(0, t.Length);
                 d = d.Remove(0, t.Length);
 
@@ -2151,7 +2151,7 @@ namespace TaldeTo
               string d = (_Batches ?? "");
               while (s.Contains("</BATCHTRANSACTION>"))
               {
-                string t = d.Substring(0, s.IndexOf("</BATCHTRANSACTION>") + 14);
+                string t = d.Substring(0, s.IndexOf("</BATCHTRANSACTION>") + 19);
                 s = s.Remove(0, t.Length);
                 d = d.Remove(0, t.Length);
 

@@ -1182,10 +1182,8 @@ namespace TaldeTo
 														string fieldname = Utility.XMLExtract(d, "fieldname");
 														string fieldvalue = Utility.XMLExtract(d, "fieldvalue");
 										    
-														// Dictionary.Add throws on a repeated field name.
-														// The catch below ends the loop there, so fields
-														// keeps only the entries added before the repeat.
-														fields.Add(fieldname, fieldvalue);
+														// A repeated field name keeps its last value.
+														fields[fieldname] = fieldvalue;
 												}
 									
 												// if the xml parsing blows up, just eat the exception and return whatever we got

@@ -199,8 +199,7 @@ namespace TaldeTo
                     request.Proxy = proxy;
                 request.Method = "POST";
                 request.Timeout = 1000 * mytimeout;
-                // The content type is sent exactly as written in this string.
-                request.ContentType = "txt/xml";
+                request.ContentType = "text/xml";
                 request.ContentLength = System.Text.Encoding.UTF8.GetByteCount(xml);
 
                 byte[] bbpostData = System.Text.Encoding.UTF8.GetBytes(xml);
@@ -342,8 +341,8 @@ namespace TaldeTo
         {
             try
             {
-                // A new client and handler are made for every call and are never disposed.
-                var client = GetHttpClient(proxy, usepreconfigproxy);
+                // A new client and handler are made for every call and disposed when it returns.
+                using var client = GetHttpClient(proxy, usepreconfigproxy);
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
                 // The timeout is in seconds. As in the synchronous methods, 0 means 30 seconds.
                 client.Timeout = new TimeSpan(0, 0, timeout == 0 ? 30 : timeout);
@@ -519,7 +518,7 @@ namespace TaldeTo
             reply.senddata = postData;
             try
             {
-                var client = GetHttpClient(proxy, usepreconfigproxy);
+                using var client = GetHttpClient(proxy, usepreconfigproxy);
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
                 client.Timeout = new TimeSpan(0, 0, timeout);
                 var uri = new Uri(url);
@@ -610,9 +609,13 @@ namespace TaldeTo
                                     // The reply is marked as a success before decoding. If
                                     // decoding fails, the catch below overwrites it.
                                     reply = FakeReplyImage(reply, "Success", 0, "OK", url);
+                                    // The body is buffered first so the image is decoded from a
+                                    // seekable stream that stays open after the response closes.
                                     // This cast assumes a raster image. A metafile fails the
                                     // Bitmap cast and is reported as an error.
-                                    Image netimage = Image.FromStream(sin);
+                                    MemoryStream memstr = new MemoryStream();
+                                    sin.CopyTo(memstr);
+                                    Image netimage = Image.FromStream(memstr);
                                     Bitmap bitmap4 = (Bitmap)netimage;
                                     // Only depths 1, 4 and 16 are converted. Any other value,
                                     // including the default of 32, keeps the decoded pixel format.
@@ -624,6 +627,8 @@ namespace TaldeTo
                                         bitmap4 = bitmap4.Clone(new Rectangle(0, 0, bitmap4.Width, bitmap4.Height), PixelFormat.Format4bppIndexed);
                                     else if (depth == 16)
                                         bitmap4 = bitmap4.Clone(new Rectangle(0, 0, bitmap4.Width, bitmap4.Height), PixelFormat.Format16bppRgb555);
+                                    if (bitmap4 != netimage)
+                                        netimage.Dispose();
                                     reply.datablock = bitmap4;
                                 }
                                 catch (Exception ex)
@@ -696,7 +701,7 @@ namespace TaldeTo
             HttpPostReplyImage reply = new HttpPostReplyImage();
             try
             {
-                var client = GetHttpClient(proxy, usepreconfigproxy);
+                using var client = GetHttpClient(proxy, usepreconfigproxy);
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
                 client.Timeout = new TimeSpan(0, 0, timeout);
                 var uri = new Uri(url);
@@ -722,6 +727,8 @@ namespace TaldeTo
                             bitmap4 = bitmap4.Clone(new Rectangle(0, 0, bitmap4.Width, bitmap4.Height), PixelFormat.Format4bppIndexed);
                         else if (depth == 16)
                             bitmap4 = bitmap4.Clone(new Rectangle(0, 0, bitmap4.Width, bitmap4.Height), PixelFormat.Format16bppRgb555);
+                        if (bitmap4 != netimage)
+                            netimage.Dispose();
                         reply.datablock = bitmap4;
                     }
                     catch (Exception e)
@@ -1232,9 +1239,9 @@ namespace TaldeTo
             var queryString = "";
             foreach (var property in obj.GetType().GetProperties())
             {
-                // A property whose value is null throws here. An empty value leaves the parameter
-                // out entirely, and no "name=" is written.
-                var val = property.GetValue(obj, null).ToString();
+                // A null or empty value leaves the parameter out entirely, and no "name=" is
+                // written.
+                var val = property.GetValue(obj, null)?.ToString() ?? String.Empty;
                 if (val != String.Empty)
                 {
                     // Only the value is escaped. The property name goes in as written, and the
@@ -1257,12 +1264,11 @@ namespace TaldeTo
             {
                 try
                 {
-                    // The name check ignores case, but GetProperty below matches case exactly. A
-                    // key that differs from the property only in case finds no property, the call
-                    // throws, and the catch below silently skips that entry.
+                    // Both the name check and the lookup ignore case, so a key that differs from
+                    // the property only in case still sets it.
                     if (uppprops.Contains(kvp.Key.Trim().ToUpper()))
                     {
-                        var property = obj.GetType().GetProperty(kvp.Key);
+                        var property = obj.GetType().GetProperty(kvp.Key.Trim(), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                         // Convert.ChangeType uses the current culture and does not handle Nullable
                         // or enum property types. A value that fails to convert is skipped by the
                         // catch rather than reported.
@@ -1291,8 +1297,8 @@ namespace TaldeTo
 
                 // Value types and strings are copied as they are, and so is a null source value.
                 // For any other reference type the copy goes into the target's existing object
-                // field by field, so the target keeps its own instances and nothing is shared with
-                // the source.
+                // field by field, so the target keeps its own instances and shares none with the
+                // source, except as noted below.
                 if (ft.IsValueType || ft == typeof(string) || srcval == null)
                 {
                     fld.SetValue(target, srcval);
@@ -1300,10 +1306,11 @@ namespace TaldeTo
                 else
                 {
                     var targetval = fld.GetValue(target);
-                    // The target has no instance here to recurse into. The field is left as it is
-                    // rather than given a new object, so a non-null source value is dropped.
-                    if (targetval == null)
+                    // A collection has no public fields to copy, and a null target field has no
+                    // instance to recurse into, so both take the source's own object.
+                    if (targetval == null || srcval is IEnumerable)
                     {
+                        fld.SetValue(target, srcval);
                         continue;
                     }
                     CopyFields(ft, srcval, targetval);

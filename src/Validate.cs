@@ -167,8 +167,8 @@ namespace TaldeTo
             }
             else
             {
-                // A month outside 1..12 returns true, so it is not rejected here.
-                return true;
+                // A month outside 1..12 is not a valid date.
+                return false;
             }
         }
     }

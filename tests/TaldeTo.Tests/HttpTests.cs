@@ -25,6 +25,7 @@ namespace TaldeTo.Tests
 
             Assert.Equal(200, sync.Code);
             Assert.Contains("<company>Demo Shop</company>", sync.Content);
+            Assert.Contains(sync.Headers, h => h.Key == "Content-Type" && h.Value.StartsWith("text/xml"));
             Assert.Equal(200, async.Code);
             Assert.Contains("<response>Error</response>", async.Content);
             Assert.Equal(404, new Http().Post(gateway.Gateway.Url + "/nowhere", "").Code);

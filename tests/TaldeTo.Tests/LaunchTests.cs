@@ -36,7 +36,7 @@ namespace TaldeTo.Tests
         [Fact]
         public void ATransactionReplySerializedOntoTheSuccessUriReadsBack()
         {
-            var sent = new Launch.TransactionReply { response = "SUCCESS", approved = "Y", gateid = "1001", authcode = "A01001", approvedamt = "12.50", description = "Approved & done" };
+            var sent = new Launch.TransactionReply { response = "SUCCESS", approved = "Y", gateid = "1001", authcode = "A01001", approvedamt = "12.50", description = "Approved & done", cvv2reply = null };
 
             var read = new Launch.TransactionReply();
             read.Deserialize("myshop://done?" + sent.Serialize());

@@ -20,6 +20,7 @@ namespace TaldeTo.Tests
             public string label;
             public Target inner = new Target();
             public Target missing;
+            public List<string> tags = new List<string>();
         }
 
         [Fact]
@@ -85,13 +86,13 @@ namespace TaldeTo.Tests
 
             var read = new Target();
             Utility.ReflectSet(read, new Dictionary<string, string> { { "name", "Cafe" }, { "count", "9" }, { "NOTE", "case differs" }, { "other", "x" } });
-            Assert.Equal(new object[] { "Cafe", 9, null }, new object[] { read.name, read.count, read.note });
+            Assert.Equal(new object[] { "Cafe", 9, "case differs" }, new object[] { read.name, read.count, read.note });
         }
 
         [Fact]
         public void CopyFieldsToCopiesIntoTheTargetsOwnObjects()
         {
-            var source = new Holder { label = "from", inner = new Target { name = "n" }, missing = new Target() };
+            var source = new Holder { label = "from", inner = new Target { name = "n" }, missing = new Target(), tags = new List<string> { "a" } };
             var target = new Holder();
             var targetInner = target.inner;
 
@@ -99,7 +100,8 @@ namespace TaldeTo.Tests
 
             Assert.Equal("from", target.label);
             Assert.Same(targetInner, target.inner);
-            Assert.Null(target.missing);
+            Assert.Same(source.missing, target.missing);
+            Assert.Equal(new[] { "a" }, target.tags);
         }
 
         [Fact]

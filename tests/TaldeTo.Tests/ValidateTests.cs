@@ -23,6 +23,7 @@ namespace TaldeTo.Tests
             Assert.False(validate.isValidEmail("@shop.test"));
             Assert.True(validate.isValidExpDate(DateTime.Now.Month, nextYear));
             Assert.False(validate.isValidExpDate(DateTime.Now.Month, DateTime.Now.Year - 1));
+            Assert.False(validate.isValidExpDate(13, nextYear));
         }
     }
 }
