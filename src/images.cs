@@ -1838,17 +1838,23 @@ namespace TaldeTo
             // Serialize above would already have been called with it.
             if(request.xml == "1" || request.xml.ToLower() == "yes")
             {
-                // On the XML path DeSerialize runs whatever the transport status is, so response
-                // and responsecode come only from the body. A failed post leaves them as whatever
-                // XMLExtract finds in recvdata.
+                // On the XML path a failed post keeps the transport's status fields; otherwise
+                // response, responsecode and the rest come from the body.
                 HttpPostReply httpreply = Utility.HttpPost(url, postdata, timeout, Proxy, UsePreconfigProxy);
                 if (debug)
                 {
                     reply.senddata = httpreply.senddata;
                     reply.recvdata = httpreply.recvdata;
                 }
-
-                reply.DeSerialize(httpreply.recvdata);
+                if (httpreply.postfailed)
+                {
+                    reply.response = httpreply.response;
+                    reply.responsecode = httpreply.responsecode;
+                    reply.description = httpreply.description;
+                    reply.responseurl = httpreply.responseurl;
+                }
+                else
+                    reply.DeSerialize(httpreply.recvdata);
             }
             else
             {
@@ -1887,8 +1893,15 @@ namespace TaldeTo
                     reply.senddata = httpreply.senddata;
                     reply.recvdata = httpreply.recvdata;
                 }
-                
-                reply.DeSerialize(httpreply.recvdata);
+                if (httpreply.postfailed)
+                {
+                    reply.response = httpreply.response;
+                    reply.responsecode = httpreply.responsecode;
+                    reply.description = httpreply.description;
+                    reply.responseurl = httpreply.responseurl;
+                }
+                else
+                    reply.DeSerialize(httpreply.recvdata);
             }
             else
             {
