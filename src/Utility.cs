@@ -117,13 +117,12 @@ namespace TaldeTo
                                 try
                                 {
                                     reply.recvdata = sr.ReadToEnd();
-                                    string xxx = reply.recvdata;
                                     // The reply fields are pulled out as simple tags. A body
                                     // without them gives empty strings, not an error.
-                                    reply.response = XMLExtract(xxx, "response");
-                                    reply.responseurl = XMLExtract(xxx, "responseurl");
-                                    reply.responsecode = XMLExtract(xxx, "responsecode");
-                                    reply.description = XMLExtract(xxx, "description");
+                                    reply.response = XMLExtract(reply.recvdata, "response");
+                                    reply.responseurl = XMLExtract(reply.recvdata, "responseurl");
+                                    reply.responsecode = XMLExtract(reply.recvdata, "responsecode");
+                                    reply.description = XMLExtract(reply.recvdata, "description");
                                 }
                                 finally
                                 {
@@ -221,11 +220,10 @@ namespace TaldeTo
                                 try
                                 {
                                     reply.recvdata = sr.ReadToEnd();
-                                    string xxx = reply.recvdata;
-                                    reply.response = XMLExtract(xxx, "response");
-                                    reply.responseurl = XMLExtract(xxx, "responseurl");
-                                    reply.responsecode = XMLExtract(xxx, "responsecode");
-                                    reply.description = XMLExtract(xxx, "description");
+                                    reply.response = XMLExtract(reply.recvdata, "response");
+                                    reply.responseurl = XMLExtract(reply.recvdata, "responseurl");
+                                    reply.responsecode = XMLExtract(reply.recvdata, "responsecode");
+                                    reply.description = XMLExtract(reply.recvdata, "description");
                                 }
                                 finally
                                 {
@@ -616,20 +614,20 @@ namespace TaldeTo
                                     MemoryStream memstr = new MemoryStream();
                                     sin.CopyTo(memstr);
                                     Image netimage = Image.FromStream(memstr);
-                                    Bitmap bitmap4 = (Bitmap)netimage;
+                                    Bitmap bitmap = (Bitmap)netimage;
                                     // Only depths 1, 4 and 16 are converted. Any other value,
                                     // including the default of 32, keeps the decoded pixel format.
                                     // GDI+ can reject a clone into an indexed format, which the
                                     // catch reports.
                                     if (depth == 1)
-                                        bitmap4 = bitmap4.Clone(new Rectangle(0, 0, bitmap4.Width, bitmap4.Height), PixelFormat.Format1bppIndexed);
+                                        bitmap = bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), PixelFormat.Format1bppIndexed);
                                     else if (depth == 4)
-                                        bitmap4 = bitmap4.Clone(new Rectangle(0, 0, bitmap4.Width, bitmap4.Height), PixelFormat.Format4bppIndexed);
+                                        bitmap = bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), PixelFormat.Format4bppIndexed);
                                     else if (depth == 16)
-                                        bitmap4 = bitmap4.Clone(new Rectangle(0, 0, bitmap4.Width, bitmap4.Height), PixelFormat.Format16bppRgb555);
-                                    if (bitmap4 != netimage)
+                                        bitmap = bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), PixelFormat.Format16bppRgb555);
+                                    if (bitmap != netimage)
                                         netimage.Dispose();
-                                    reply.datablock = bitmap4;
+                                    reply.datablock = bitmap;
                                 }
                                 catch (Exception ex)
                                 {
@@ -720,16 +718,16 @@ namespace TaldeTo
                         var data = await response.Content.ReadAsByteArrayAsync();
                         MemoryStream memstr = new MemoryStream(data);
                         Image netimage = Image.FromStream(memstr);
-                        Bitmap bitmap4 = (Bitmap)netimage;
+                        Bitmap bitmap = (Bitmap)netimage;
                         if (depth == 1)
-                            bitmap4 = bitmap4.Clone(new Rectangle(0, 0, bitmap4.Width, bitmap4.Height), PixelFormat.Format1bppIndexed);
+                            bitmap = bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), PixelFormat.Format1bppIndexed);
                         else if (depth == 4)
-                            bitmap4 = bitmap4.Clone(new Rectangle(0, 0, bitmap4.Width, bitmap4.Height), PixelFormat.Format4bppIndexed);
+                            bitmap = bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), PixelFormat.Format4bppIndexed);
                         else if (depth == 16)
-                            bitmap4 = bitmap4.Clone(new Rectangle(0, 0, bitmap4.Width, bitmap4.Height), PixelFormat.Format16bppRgb555);
-                        if (bitmap4 != netimage)
+                            bitmap = bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), PixelFormat.Format16bppRgb555);
+                        if (bitmap != netimage)
                             netimage.Dispose();
-                        reply.datablock = bitmap4;
+                        reply.datablock = bitmap;
                     }
                     catch (Exception e)
                     {
@@ -827,8 +825,8 @@ namespace TaldeTo
 
             // Tag matching ignores case. A tag with attributes, such as <response a="1">, does not
             // match.
-            string stag = "<" + token.ToUpper().ToString() + ">";
-            string etag = "</" + token.ToUpper().ToString() + ">";
+            string stag = "<" + token.ToUpper() + ">";
+            string etag = "</" + token.ToUpper() + ">";
 
             // must be at least one character between the tags for this implementation
             if (str.Contains(stag) && str.Contains(etag))
