@@ -137,19 +137,19 @@ namespace TaldeTo
             Q += "x-source=" + Uri.EscapeDataString(xsource);
             Q += "&x-success=" + Uri.EscapeDataString(xsuccess);
 
-            string s2;
+            string serialized;
             if (config != null)
             {
-                s2 = config.Serialize();
+                serialized = config.Serialize();
                 // Empty serializations are skipped so the query never gets an empty "&&" segment.
-                if (s2 != "")
-                    Q += "&" + s2;
+                if (serialized != "")
+                    Q += "&" + serialized;
             }
             if (request != null)
             {
-                s2 = request.Serialize();
-                if (s2 != "")
-                    Q += "&" + s2;
+                serialized = request.Serialize();
+                if (serialized != "")
+                    Q += "&" + serialized;
             }
 
             return new Uri(Q);
@@ -169,18 +169,18 @@ namespace TaldeTo
             Q += "x-source=" + Uri.EscapeDataString(xsource);
             Q += "&x-success=" + Uri.EscapeDataString(xsuccess);
 
-            string s2;
+            string serialized;
             if (config != null)
             {
-                s2 = config.Serialize();
-                if (s2 != "")
-                    Q += "&" + s2;
+                serialized = config.Serialize();
+                if (serialized != "")
+                    Q += "&" + serialized;
             }
             if (request != null)
             {
-                s2 = request.Serialize();
-                if (s2 != "")
-                    Q += "&" + s2;
+                serialized = request.Serialize();
+                if (serialized != "")
+                    Q += "&" + serialized;
             }
 
             return new Uri(Q);

@@ -839,15 +839,15 @@ namespace TaldeTo
 								description = Utility.XMLExtract(xml, "description");
 								responseurl = Utility.XMLExtract(xml, "responseurl");
 								
-								string xml1 = Utility.XMLExtract(xml, "email_result");
-								string xml2 = Utility.XMLExtract(xml, "sms_result");
+								string email_xml = Utility.XMLExtract(xml, "email_result");
+								string sms_xml = Utility.XMLExtract(xml, "sms_result");
 								
 								email_result = new SendSessionResult();
-								email_result.status = Utility.XMLExtract(xml1, "status");
-								email_result.info = Utility.XMLExtract(xml1, "info");
+								email_result.status = Utility.XMLExtract(email_xml, "status");
+								email_result.info = Utility.XMLExtract(email_xml, "info");
 								sms_result = new SendSessionResult();
-								sms_result.status = Utility.XMLExtract(xml2, "status");
-								sms_result.info = Utility.XMLExtract(xml2, "info");
+								sms_result.status = Utility.XMLExtract(sms_xml, "status");
+								sms_result.info = Utility.XMLExtract(sms_xml, "info");
 						}
 				}
 
@@ -984,37 +984,37 @@ namespace TaldeTo
 														// "<Session>a</Session><Session>b</Session>" the
 														// first piece is the first 20 characters, and the
 														// loop then runs on the remainder.
-														string d1 = os.Substring(0, s.IndexOf("</SESSION>") + 10);
+														string d = os.Substring(0, s.IndexOf("</SESSION>") + 10);
 														// Both copies are shortened by the same amount to
 														// keep their indexes aligned for the next pass.
-														s = s.Remove(0, d1.Length);
-														os = os.Remove(0, d1.Length);
+														s = s.Remove(0, d.Length);
+														os = os.Remove(0, d.Length);
 														
 														Session session = new Session();
-														session.sessionid = Utility.XMLExtract(d1, "sessionid");
-														session.date = Utility.XMLExtract(d1, "date");
-														session.formid = Utility.XMLExtract(d1, "formid");
-														session.formname = Utility.XMLExtract(d1, "formname");
-														session.clientid = Utility.XMLExtractI(d1, "clientid");
-														session.siteid = Utility.XMLExtractI(d1, "siteid");
-														session.sitename = Utility.XMLExtract(d1, "sitename");
-														session.priceid = Utility.XMLExtractI(d1, "priceid");
-														session.transtype = Utility.XMLExtract(d1, "transtype");
-														session.first6 = Utility.XMLExtract(d1, "first6");
-														session.last4 = Utility.XMLExtract(d1, "last4");
-														session.approved = Utility.XMLExtract(d1, "approved");
-														session.amount = Utility.XMLExtract(d1, "amount");
-														session.approvedamt = Utility.XMLExtract(d1, "approvedamt");
-														session.reason = Utility.XMLExtract(d1, "reason");
-														session.gateid = Utility.XMLExtractI(d1, "gateid");
-														session.authcode = Utility.XMLExtract(d1, "authcode");
-														session.avsreply = Utility.XMLExtract(d1, "avsreply");
-														session.cvv2reply = Utility.XMLExtract(d1, "cvv2reply");
-														session.cancelled = Utility.XMLExtract(d1, "cancelled");
-														session.completed = Utility.XMLExtract(d1, "completed");
-														session.processortoken = Utility.XMLExtract(d1, "processortoken");
-														session.decline_count = Utility.XMLExtract(d1, "decline_count");
-														session.template_flag = Utility.XMLExtract(d1, "template_flag");
+														session.sessionid = Utility.XMLExtract(d, "sessionid");
+														session.date = Utility.XMLExtract(d, "date");
+														session.formid = Utility.XMLExtract(d, "formid");
+														session.formname = Utility.XMLExtract(d, "formname");
+														session.clientid = Utility.XMLExtractI(d, "clientid");
+														session.siteid = Utility.XMLExtractI(d, "siteid");
+														session.sitename = Utility.XMLExtract(d, "sitename");
+														session.priceid = Utility.XMLExtractI(d, "priceid");
+														session.transtype = Utility.XMLExtract(d, "transtype");
+														session.first6 = Utility.XMLExtract(d, "first6");
+														session.last4 = Utility.XMLExtract(d, "last4");
+														session.approved = Utility.XMLExtract(d, "approved");
+														session.amount = Utility.XMLExtract(d, "amount");
+														session.approvedamt = Utility.XMLExtract(d, "approvedamt");
+														session.reason = Utility.XMLExtract(d, "reason");
+														session.gateid = Utility.XMLExtractI(d, "gateid");
+														session.authcode = Utility.XMLExtract(d, "authcode");
+														session.avsreply = Utility.XMLExtract(d, "avsreply");
+														session.cvv2reply = Utility.XMLExtract(d, "cvv2reply");
+														session.cancelled = Utility.XMLExtract(d, "cancelled");
+														session.completed = Utility.XMLExtract(d, "completed");
+														session.processortoken = Utility.XMLExtract(d, "processortoken");
+														session.decline_count = Utility.XMLExtract(d, "decline_count");
+														session.template_flag = Utility.XMLExtract(d, "template_flag");
 										    
 														// Any text after the last closing tag is never
 														// parsed.
